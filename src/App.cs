@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using WpfCommonInstaller.Enums;
-using WpfCommonInstaller.Extensions;
 using WpfCommonInstaller.ViewModels;
 using WpfCommonInstaller.Views;
 
@@ -94,5 +93,6 @@ namespace WpfCommonInstaller
     /// </summary>
     public partial class App : Application
     {
+        public CustomBootstrapperApplication Bootstrapper { get; set; }
     }
 }

@@ -1,0 +1,12 @@
+namespace WpfCommonInstaller.Enums
+{
+    public enum InstallActionType
+    {
+        Automatic,
+        Ikr,
+        Custom,
+        Uninstall,
+        Repair,
+        Configure
+    }
+}

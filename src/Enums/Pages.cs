@@ -1,0 +1,10 @@
+namespace WpfCommonInstaller.Enums
+{
+    public enum Pages
+    {
+        MaintenanceStartPage,
+        FeaturesPage,
+        ProgressPage,
+        EndPage
+    }
+}
