@@ -15,12 +15,16 @@ namespace BurnStandIn
     {
         public string Id;
         public FeatureState State;
+        public FeatureState Requested;
     }
 
     public class BurnPackage
     {
         public string Id;
         public PackageState State;
+        public RequestState Requested;
+        /// <summary>For tests: executing this package fails the apply.</summary>
+        public bool Fails;
         public List<BurnFeature> Features = new List<BurnFeature>();
     }
 
@@ -38,6 +42,7 @@ namespace BurnStandIn
         public List<string> Messages = new List<string>();
         public ManualResetEvent Quitted = new ManualResetEvent(false);
         public int ExitCode;
+        public LaunchAction PlannedAction;
 
         public void Detect(IntPtr hwndParent)
         {
@@ -66,8 +71,75 @@ namespace BurnStandIn
             Quitted.Set();
         }
 
-        public void Plan(LaunchAction action) { }
-        public void Apply(IntPtr hwndParent) { }
+        public void Plan(LaunchAction action)
+        {
+            _requests.Add(() =>
+            {
+                PlannedAction = action;
+                Application.OnPlanBegin(Packages.Count);
+                foreach (BurnPackage package in Packages)
+                {
+                    RequestState requested = action == LaunchAction.Uninstall ? RequestState.Absent : action == LaunchAction.Repair ? RequestState.Repair : RequestState.Present;
+                    Application.OnPlanPackageBegin(package.Id, ref requested);
+                    package.Requested = requested;
+                    foreach (BurnFeature feature in package.Features)
+                    {
+                        FeatureState featureRequested = action == LaunchAction.Uninstall ? FeatureState.Absent : action == LaunchAction.Repair ? feature.State : FeatureState.Local;
+                        Application.OnPlanMsiFeature(package.Id, feature.Id, ref featureRequested);
+                        feature.Requested = featureRequested;
+                    }
+                    Application.OnPlanPackageComplete(package.Id, 0, package.State, requested, ActionState.None, ActionState.None);
+                }
+                Application.OnPlanComplete(0);
+            });
+        }
+
+        public void Apply(IntPtr hwndParent)
+        {
+            _requests.Add(() =>
+            {
+                Application.OnApplyBegin();
+                List<BurnPackage> changing = Packages.Where(Changes).ToList();
+                Application.OnExecuteBegin(changing.Count);
+                int status = 0;
+                foreach (BurnPackage package in changing)
+                {
+                    Application.OnExecutePackageBegin(package.Id, true);
+                    Application.OnExecuteMsiMessage(package.Id, InstallMessage.ActionStart, 0, package.Requested + " " + package.Id, 0, new string[0], 0);
+                    if (Application.OnProgress(100, 100 * (changing.IndexOf(package) + 1) / changing.Count) == Result.Cancel)
+                        status = unchecked((int)0x80070642);
+                    else if (package.Fails)
+                        status = unchecked((int)0x80070643);
+                    else
+                    {
+                        package.State = package.Requested == RequestState.Absent ? PackageState.Absent : PackageState.Present;
+                        foreach (BurnFeature feature in package.Features)
+                            feature.State = package.State == PackageState.Absent ? FeatureState.Absent : feature.Requested;
+                    }
+                    Application.OnExecutePackageComplete(package.Id, status, ApplyRestart.None, 0);
+                    if (status != 0)
+                        break;
+                }
+                Application.OnExecuteComplete(status);
+                Application.OnApplyComplete(status, ApplyRestart.None);
+            });
+        }
+
+        private static bool Changes(BurnPackage package)
+        {
+            switch (package.Requested)
+            {
+                case RequestState.Absent:
+                    return package.State != PackageState.Absent;
+                case RequestState.Present:
+                    return package.State != PackageState.Present || package.Features.Any(f => f.Requested != f.State);
+                case RequestState.Repair:
+                    return package.State == PackageState.Present;
+                default:
+                    return false;
+            }
+        }
+
         public void CloseSplashScreen() { }
         public int Elevate(IntPtr hwndParent) { return 0; }
         public int EscapeString(string wzIn, StringBuilder wzOut, ref int pcchOut) { return 0; }

@@ -46,6 +46,12 @@ namespace WpfCommonInstaller.ViewModels
                 case Pages.MaintenanceStartPage:
                     CurrentPage = new MaintenanceStartPageViewModel(this);
                     break;
+                case Pages.ProgressPage:
+                    CurrentPage = new ProgressPageViewModel(this);
+                    break;
+                case Pages.EndPage:
+                    CurrentPage = new EndPageViewModel(this);
+                    break;
             }
         }
 
