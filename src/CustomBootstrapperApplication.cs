@@ -65,5 +65,23 @@ namespace WpfCommonInstaller
             FindPackage(args.PackageId).PackageState = args.State;
             base.OnDetectPackageComplete(args);
         }
+
+        /// <summary>
+        /// Configure requests what is checked and removes the rest; other actions keep the
+        /// engine's requested states.
+        /// </summary>
+        protected override void OnPlanPackageBegin(PlanPackageBeginEventArgs args)
+        {
+            if (ParamsModel.ActionType == InstallActionType.Configure)
+                args.State = FindPackage(args.PackageId).IsChecked ? RequestState.Present : RequestState.Absent;
+            base.OnPlanPackageBegin(args);
+        }
+
+        protected override void OnPlanMsiFeature(PlanMsiFeatureEventArgs args)
+        {
+            if (ParamsModel.ActionType == InstallActionType.Configure)
+                args.State = FindPackage(args.PackageId).Features.First(feature => feature.Id == args.FeatureId).IsChecked ? FeatureState.Local : FeatureState.Absent;
+            base.OnPlanMsiFeature(args);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BurnStandIn;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
@@ -61,6 +62,29 @@ namespace WpfCommonInstaller.Tests
 
             Assert.Equal(LaunchAction.Repair, _engine.PlannedAction);
             Assert.Equal(ActionResult.Success, shell.Bootstrapper.ActionResult);
+            Assert.NotNull(Registry.CurrentUser.OpenSubKey(KeyPath + Constants.DualConnectorIdentifier));
+        }
+
+        [Fact]
+        public void Configure_PlansAndAppliesTheChosenPackagesAndFeatures()
+        {
+            _engine.Packages.Add(Package(Constants.JavaInstallerIdentifier, PackageState.Present));
+
+            MainViewModel shell = RunToEndPage(page =>
+            {
+                page.ConfigureCommand.Execute(null);
+                FeaturesPageViewModel features = (FeaturesPageViewModel)_pages[0];
+                features.Packages[0].Features[0].IsChecked = false;
+                features.Packages[1].IsChecked = true;
+                return features.InstallCommand;
+            });
+
+            Assert.Equal(LaunchAction.Install, _engine.PlannedAction);
+            Assert.Equal(new[] { RequestState.Present, RequestState.Present, RequestState.Absent }, _engine.Packages.Select(p => p.Requested).ToArray());
+            Assert.Equal(new[] { FeatureState.Absent, FeatureState.Absent }, _engine.Packages[0].Features.Select(f => f.Requested).ToArray());
+            Assert.Equal(ActionResult.Success, shell.Bootstrapper.ActionResult);
+            Assert.Equal(new[] { PackageState.Present, PackageState.Present, PackageState.Absent }, _engine.Packages.Select(p => p.State).ToArray());
+            Assert.Equal(new[] { FeatureState.Absent, FeatureState.Absent }, _engine.Packages[0].Features.Select(f => f.State).ToArray());
             Assert.NotNull(Registry.CurrentUser.OpenSubKey(KeyPath + Constants.DualConnectorIdentifier));
         }
 

@@ -46,6 +46,9 @@ namespace WpfCommonInstaller.ViewModels
                 case Pages.MaintenanceStartPage:
                     CurrentPage = new MaintenanceStartPageViewModel(this);
                     break;
+                case Pages.FeaturesPage:
+                    CurrentPage = new FeaturesPageViewModel(this);
+                    break;
                 case Pages.ProgressPage:
                     CurrentPage = new ProgressPageViewModel(this);
                     break;
