@@ -66,6 +66,17 @@ namespace WpfCommonInstaller.Tests
         }
 
         [Fact]
+        public void Repair_WithNoPackageChecked_EndsWithoutRegistering()
+        {
+            _engine.Packages[0].State = PackageState.Absent;
+
+            MainViewModel shell = RunToEndPage(page => page.RepairCommand);
+
+            Assert.Equal(ActionResult.Success, shell.Bootstrapper.ActionResult);
+            Assert.Null(Registry.CurrentUser.OpenSubKey(KeyPath + Constants.DualConnectorIdentifier));
+        }
+
+        [Fact]
         public void Configure_PlansAndAppliesTheChosenPackagesAndFeatures()
         {
             _engine.Packages.Add(Package(Constants.JavaInstallerIdentifier, PackageState.Present));

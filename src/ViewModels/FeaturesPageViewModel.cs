@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using WpfCommonInstaller.Enums;
 using WpfCommonInstaller.Infrastructure;
@@ -34,7 +35,10 @@ namespace WpfCommonInstaller.ViewModels
         private void OnBootstrapperPlanComplete(object sender, PlanCompleteEventArgs e)
         {
             Shell.Bootstrapper.PlanComplete -= OnBootstrapperPlanComplete;
-            Shell.Navigate(Pages.ProgressPage);
+            // A failed plan is not applied: it ends on EndPage with Failure.
+            if (e.Status < 0)
+                Shell.Bootstrapper.ActionResult = ActionResult.Failure;
+            Shell.Navigate(e.Status >= 0 ? Pages.ProgressPage : Pages.EndPage);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using WpfCommonInstaller.Enums;
 using WpfCommonInstaller.Infrastructure;
@@ -61,7 +62,10 @@ namespace WpfCommonInstaller.ViewModels
         private void OnBootstrapperPlanComplete(object sender, PlanCompleteEventArgs e)
         {
             Shell.Bootstrapper.PlanComplete -= OnBootstrapperPlanComplete;
-            Shell.Navigate(Pages.ProgressPage);
+            // A failed plan is not applied: it ends on EndPage with Failure.
+            if (e.Status < 0)
+                Shell.Bootstrapper.ActionResult = ActionResult.Failure;
+            Shell.Navigate(e.Status >= 0 ? Pages.ProgressPage : Pages.EndPage);
         }
 
         private void Repair(object o)

@@ -107,9 +107,9 @@ namespace WpfCommonInstaller.ViewModels
                 Shell.Bootstrapper.ActionResult = e.Status >= 0 ? ActionResult.Success : ActionResult.Failure;
             }
             
-            // This registry step runs whatever the result, so a failed or cancelled apply still
-            // changes these keys.
-            if (Shell.Bootstrapper.ParamsModel.ActionType == InstallActionType.Uninstall)
+            // This registry step runs only after a successful apply, so a failed or cancelled
+            // apply leaves these keys as they were.
+            if (Shell.Bootstrapper.ActionResult == ActionResult.Success && Shell.Bootstrapper.ParamsModel.ActionType == InstallActionType.Uninstall)
             {
                 try
                 {
@@ -117,8 +117,9 @@ namespace WpfCommonInstaller.ViewModels
                     // skipped, and any error is only logged, so navigation still happens.
                     foreach (PackageViewModel package in Shell.Bootstrapper.ParamsModel.Packages)
                     {
-                        if(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\LANLARA\" + package.Id, true)!=null)
-                            Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(@"Software\LANLARA\" + package.Id);
+                        using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\LANLARA\" + package.Id, true))
+                            if (key != null)
+                                Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(@"Software\LANLARA\" + package.Id);
                     }    
                 }
                 catch (Exception ex)
@@ -127,18 +128,18 @@ namespace WpfCommonInstaller.ViewModels
                 }
                 
             }
-            else
+            else if (Shell.Bootstrapper.ActionResult == ActionResult.Success && Shell.Bootstrapper.ParamsModel.Packages.Any(c => c.IsChecked))
             {
-                // Only the first checked package gets a key. First throws when no package is
-                // checked.
+                // Only the first checked package gets a key; with none checked, none is registered.
                 PackageViewModel installedPackage = Shell.Bootstrapper.ParamsModel.Packages.First(c => c.IsChecked);
                 Shell.Bootstrapper.Engine.Log(LogLevel.Verbose, "Register connector " + installedPackage.Id);
                 try
                 {
                     // The key is created only if absent. A failure is logged and does not stop
                     // navigation.
-                    if(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\LANLARA\" + installedPackage.Id, true)==null)
-                        Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\LANLARA\" + installedPackage.Id);
+                    using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\LANLARA\" + installedPackage.Id, true))
+                        if (key == null)
+                            Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\LANLARA\" + installedPackage.Id).Dispose();
                 }
                 catch (Exception ex)
                 {
