@@ -55,12 +55,12 @@ namespace WpfCommonInstaller.ViewModels
 
             // Handlers are attached before Apply so no early callback is missed. Each one is
             // removed again in OnBootstrapperApplyComplete.
-            Shell.Bootstrapper.ExecuteMsiMessage += EventProviderOnExecuteMsiMessage;
-            Shell.Bootstrapper.Progress += EventProviderOnProgress;
-            Shell.Bootstrapper.ExecuteComplete += EventProviderOnExecuteComplete;
-            Shell.Bootstrapper.ExecuteFilesInUse += EventProviderOnExecuteFilesInUse;
-            Shell.Bootstrapper.ExecutePackageBegin += EventProviderOnExecutePackageBegin;
-            Shell.Bootstrapper.ExecutePackageComplete += EventProviderOnExecutePackageComplete;
+            Shell.Bootstrapper.ExecuteMsiMessage += OnBootstrapperExecuteMsiMessage;
+            Shell.Bootstrapper.Progress += OnBootstrapperProgress;
+            Shell.Bootstrapper.ExecuteComplete += OnBootstrapperExecuteComplete;
+            Shell.Bootstrapper.ExecuteFilesInUse += OnBootstrapperExecuteFilesInUse;
+            Shell.Bootstrapper.ExecutePackageBegin += OnBootstrapperExecutePackageBegin;
+            Shell.Bootstrapper.ExecutePackageComplete += OnBootstrapperExecutePackageComplete;
             Shell.Bootstrapper.ApplyComplete += OnBootstrapperApplyComplete;
             Shell.Bootstrapper.ApplyBegin += OnBootstrapperApplyBegin;
             Shell.Bootstrapper.Engine.Apply(IntPtr.Zero);
@@ -87,12 +87,12 @@ namespace WpfCommonInstaller.ViewModels
         {
             _bootstrapper.Engine.Log(LogLevel.Verbose, "Apply Complete");
             
-            Shell.Bootstrapper.ExecuteMsiMessage -= EventProviderOnExecuteMsiMessage;
-            Shell.Bootstrapper.Progress -= EventProviderOnProgress;
-            Shell.Bootstrapper.ExecuteComplete -= EventProviderOnExecuteComplete;
-            Shell.Bootstrapper.ExecuteFilesInUse -= EventProviderOnExecuteFilesInUse;
-            Shell.Bootstrapper.ExecutePackageBegin -= EventProviderOnExecutePackageBegin;
-            Shell.Bootstrapper.ExecutePackageComplete -= EventProviderOnExecutePackageComplete;
+            Shell.Bootstrapper.ExecuteMsiMessage -= OnBootstrapperExecuteMsiMessage;
+            Shell.Bootstrapper.Progress -= OnBootstrapperProgress;
+            Shell.Bootstrapper.ExecuteComplete -= OnBootstrapperExecuteComplete;
+            Shell.Bootstrapper.ExecuteFilesInUse -= OnBootstrapperExecuteFilesInUse;
+            Shell.Bootstrapper.ExecutePackageBegin -= OnBootstrapperExecutePackageBegin;
+            Shell.Bootstrapper.ExecutePackageComplete -= OnBootstrapperExecutePackageComplete;
             Shell.Bootstrapper.ApplyComplete -= OnBootstrapperApplyComplete;
             Shell.Bootstrapper.ApplyBegin -= OnBootstrapperApplyBegin;
 
@@ -163,12 +163,12 @@ namespace WpfCommonInstaller.ViewModels
             }
         }
 
-        private void EventProviderOnExecutePackageComplete(object sender, ExecutePackageCompleteEventArgs e)
+        private void OnBootstrapperExecutePackageComplete(object sender, ExecutePackageCompleteEventArgs e)
         {
             
         }
 
-        private void EventProviderOnExecuteComplete(object sender, ExecuteCompleteEventArgs e)
+        private void OnBootstrapperExecuteComplete(object sender, ExecuteCompleteEventArgs e)
         {
            
         }
@@ -176,10 +176,9 @@ namespace WpfCommonInstaller.ViewModels
         /// <summary>
         /// Packages not found in ParamsModel show an empty name rather than the previous one.
         /// </summary>
-        private void EventProviderOnExecutePackageBegin(object sender, ExecutePackageBeginEventArgs e)
+        private void OnBootstrapperExecutePackageBegin(object sender, ExecutePackageBeginEventArgs e)
         {
-            string inFlightPkgId = e.PackageId;
-            PackageViewModel installedPkgViewModel = Shell.Bootstrapper.ParamsModel.Packages.FirstOrDefault(pkg => pkg.Id == inFlightPkgId);
+            PackageViewModel installedPkgViewModel = Shell.Bootstrapper.ParamsModel.Packages.FirstOrDefault(pkg => pkg.Id == e.PackageId);
             CurrentlyProcessingPackageName = installedPkgViewModel == null ? string.Empty : installedPkgViewModel.Name;
         }
 
@@ -187,7 +186,7 @@ namespace WpfCommonInstaller.ViewModels
         /// Any answer other than OK, including closing the box, sets Cancel. On OK the engine's
         /// result is left untouched.
         /// </summary>
-        private void EventProviderOnExecuteFilesInUse(object sender, ExecuteFilesInUseEventArgs e)
+        private void OnBootstrapperExecuteFilesInUse(object sender, ExecuteFilesInUseEventArgs e)
         {
             StringBuilder filesInUse = new StringBuilder("The following files are in use. Please close the applications that are using them." + '\n');
             foreach (string file in e.Files)
@@ -202,7 +201,7 @@ namespace WpfCommonInstaller.ViewModels
         /// The cancel request reaches the engine only here, so a click on Cancel takes effect at
         /// the next progress callback, not at once.
         /// </summary>
-        private void EventProviderOnProgress(object sender, ProgressEventArgs e)
+        private void OnBootstrapperProgress(object sender, ProgressEventArgs e)
         {
             CurrentComponentProgressPercentage = e.ProgressPercentage;
             OverallProgressPercentage = e.OverallPercentage;
@@ -238,7 +237,7 @@ namespace WpfCommonInstaller.ViewModels
         /// <summary>
         /// MSI messages are only logged, never shown to the user.
         /// </summary>
-        private void EventProviderOnExecuteMsiMessage(object sender, ExecuteMsiMessageEventArgs e)
+        private void OnBootstrapperExecuteMsiMessage(object sender, ExecuteMsiMessageEventArgs e)
         {
             _bootstrapper.Engine.Log(LogLevel.Verbose, e.Message);
         }
@@ -264,7 +263,7 @@ namespace WpfCommonInstaller.ViewModels
         public RelayCommand CancelCommand { get; private set; }
 
         /// <summary>
-        /// Only sets the flag. EventProviderOnProgress turns it into an engine cancel.
+        /// Only sets the flag. OnBootstrapperProgress turns it into an engine cancel.
         /// </summary>
         private void Cancel(object o)
         {
