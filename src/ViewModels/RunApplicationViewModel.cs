@@ -56,7 +56,7 @@ namespace WpfCommonInstaller.ViewModels
             }
             set
             {
-                _visibility = value.Equals(Visibility.Visible) ? true : false;
+                _visibility = value == Visibility.Visible;
                 OnPropertyChanged("Visibility");
             }
         }
