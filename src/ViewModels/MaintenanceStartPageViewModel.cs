@@ -29,7 +29,7 @@ namespace WpfCommonInstaller.ViewModels
         {
             foreach (PackageViewModel package in Shell.Bootstrapper.ParamsModel.Packages)
             {
-                if (package.Id != "JavaInstaller")
+                if (package.Id != Constants.JavaInstallerIdentifier)
                 {
                     package.IsChecked = package.PackageState == PackageState.Present;
 
